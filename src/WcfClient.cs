@@ -80,14 +80,13 @@ namespace BMS.VistaIntegration.Mdws
                 throw new ArgumentNullException("action");
             }
 
-            // The channel is created before the factory is explicitly opened.
+            // Creating the channel opens the factory.
             TChannel channel = channelFactory.CreateChannel();
 
             try
             {
                 // Only the factory is closed or aborted, and the channel is never closed on its
                 // own, so its lifetime follows the factory.
-                channelFactory.Open();
                 action(channel);
                 channelFactory.Close();
             }

@@ -1,0 +1,7 @@
+namespace BMS.VistaIntegration.Data
+{
+	public class VistASite
+	{
+		public string Name { get; set; }
+	}
+}
