@@ -60,7 +60,7 @@ namespace VistaIntegration.Mdws.Tests
 
             Assert.Equal( new[] { "1", "2", "3" }, result.Select( p => p.IEN ) );
             Assert.Equal( "BRAVO,BOB", result[1].Name );
-            Assert.Equal( "666000002", result[1].SocialSecurityNumber );
+            Assert.Equal( "666-00-0002", result[1].SocialSecurityNumber );
             Assert.Equal( "GENERAL SURGERY", result[1].TreatingSpecialty.Name );
             Assert.Equal( new[] { "3" }, Query().GetPatients( December, February, "3" ).Select( p => p.IEN ) );
         }
@@ -77,7 +77,7 @@ namespace VistaIntegration.Mdws.Tests
         [Fact]
         public void GetPatients_BySsn_LeavesOutSsnsNotFound()
         {
-            var result = Query().GetPatients( new[] { "666000004", "000000000", "666000001" } );
+            var result = Query().GetPatients( new[] { "666-00-0004", "000-00-0000", "666-00-0001" } );
 
             Assert.Equal( new[] { "DELTA,DEE", "ALPHA,ANN" }, result.Select( p => p.Name ) );
         }
