@@ -2,6 +2,7 @@ using Mdws2ORM;
 using BMS.Utils;
 using System;
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
 using BMS.VistaIntegration.Data;
 using BMS.VistaIntegration.Mdws.Commands;
 using BMS.VistaIntegration.Mdws.Commands.Concrete.WF;
@@ -107,8 +108,8 @@ namespace BMS.VistaIntegration.Mdws
 
         /// <summary>
         /// Fetches the next batch of a paged list command. It returns null once the command reports
-        /// no more data, and callers loop until they get that null. When an exception is handled
-        /// below, the result is also null, but the position still advances.
+        /// no more data, and callers loop until they get that null. A failure that the retry below
+        /// does not mend is thrown to the caller, and the position stays at the failed batch.
         /// </summary>
         private IList<T> GetResult<T>( BaseListCommand<T> command, bool isCached = false )
             where T : class, new()
@@ -133,6 +134,7 @@ namespace BMS.VistaIntegration.Mdws
                 querySession.SetCacheForType<T>( false );
 
             IList<T> result = null;
+            Exception error = null;
             try
             {
                 session.RunClientAction( () => result = command.Execute( querySession ) );
@@ -140,8 +142,8 @@ namespace BMS.VistaIntegration.Mdws
             catch ( Exception e )
             {
                 // A fault reported by the service triggers a session check and exactly one retry.
-                // If the retry also faults, the session is checked again and the result stays
-                // null. Any other exception is only traced, so none of them reach the caller.
+                // If the retry also faults, the session is checked again. Any other exception is
+                // traced. Either failure is kept and thrown once the cache is switched back on.
                 if ( e.Message.Contains( "Mdws return a fault. Fault msj" ) )
                 {
                     session.RunClientAction( () => session.IsAlive() );
@@ -151,6 +153,7 @@ namespace BMS.VistaIntegration.Mdws
                     }
                     catch ( Exception ex )
                     {
+                        error = ex;
                         if ( ex.Message.Contains( "Mdws return a fault. Fault msj" ) )
                         {
                             session.RunClientAction( () => session.IsAlive() );
@@ -164,16 +167,20 @@ namespace BMS.VistaIntegration.Mdws
                 }
                 else
                 {
+                    error = e;
                     Tracer.TraceMessage( "MdwsVistaQuery GetResult - exception" );
                     Tracer.TraceException( e );
                 }
             }
 
-            // The next call starts after the last record of this batch. This runs even when both
-            // attempts failed.
+            // The next call starts after the last record of this batch. A failed batch leaves
+            // Last as it was, so the next call asks for that batch again.
             command.From = command.Last;
             if ( !isCached )
                 querySession.SetCacheForType<T>( true );
+
+            if ( error != null )
+                ExceptionDispatchInfo.Throw( error );
 
             return result;
         }
@@ -338,6 +345,20 @@ namespace BMS.VistaIntegration.Mdws
         }
 
         /// <summary>
+        /// Every ward, read through a fresh command, so the paging of GetWardLocations is left
+        /// where its caller has it.
+        /// </summary>
+        private List<WardLocation> GetAllWardLocations()
+        {
+            CacheSpecialty();
+            var command = new ListWardLocationCommand();
+            var wards = new List<WardLocation>();
+            for ( var batch = GetResult( command, true ); batch != null; batch = GetResult( command, true ) )
+                wards.AddRange( batch );
+            return wards;
+        }
+
+        /// <summary>
         /// Single ward lookup by IEN. It returns null when nothing is found or the call fails.
         /// </summary>
         private WardLocation GetWardLocationByIen( string ien )
@@ -431,7 +452,7 @@ namespace BMS.VistaIntegration.Mdws
             // WardsWhichCanAssign. A bed with no assignable wards keeps Wards unset.
             if ( result != null && result.Count > 0 )
             {
-                var wards = GetWardLocations();
+                var wards = GetAllWardLocations();
 
                 foreach ( var rb in result )
                 {
@@ -456,13 +477,13 @@ namespace BMS.VistaIntegration.Mdws
         }
 
         /// <summary>
-        /// Reuses roomBedCommand and overwrites its MaxCount and Ien, so it shares state with
-        /// GetRoomBeds. Callers pass the bed IEN minus one. For example, RoomBedId "42" is looked
-        /// up as "41". Only the first record returned is used, and null is returned when there is
-        /// none.
+        /// Uses a fresh command, so GetRoomBeds keeps listing from the first bed. Callers pass the
+        /// bed IEN minus one. For example, RoomBedId "42" is looked up as "41". Only the first
+        /// record returned is used, and null is returned when there is none.
         /// </summary>
         private RoomBed GetRoomBedByIen( string ien )
         {
+            var roomBedCommand = new ListRoomBedCommand();
             roomBedCommand.MaxCount = 1;
             roomBedCommand.Ien = ien;
 
@@ -665,8 +686,7 @@ namespace BMS.VistaIntegration.Mdws
         }
 
         /// <summary>
-        /// The patient cache is switched off here and not switched back on in this method, unlike
-        /// GetPatients.
+        /// Patient caching is turned off for the call and back on afterwards, as in GetPatients.
         /// </summary>
         public IList<Patient> GetAdmittedPatientsForUpdate()
         {
@@ -709,6 +729,7 @@ namespace BMS.VistaIntegration.Mdws
                 }
             }
 
+            querySession.SetCacheForType<Patient>( true );
             return result;
         }
 
@@ -968,7 +989,7 @@ namespace BMS.VistaIntegration.Mdws
 
             if ( result != null && result.Count > 0 )
             {
-                var wards = GetWardLocations();
+                var wards = GetAllWardLocations();
 
                 foreach ( var pm in result )
                 {

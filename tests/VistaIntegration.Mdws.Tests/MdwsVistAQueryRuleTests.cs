@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using BMS.VistaIntegration.Data;
+using BMS.VistaIntegration.Mdws;
 using Xunit;
 using static VistaIntegration.Mdws.Tests.SampleSite;
 
@@ -19,6 +21,23 @@ namespace VistaIntegration.Mdws.Tests
             Assert.Equal( new[] { "1", "2", "6" }, query.GetOrderStatuses().Select( s => s.IEN ) );
             Assert.Equal( new[] { "13" }, query.GetOrderStatuses().Select( s => s.IEN ) );
             Assert.Null( query.GetOrderStatuses() );
+        }
+
+        [Fact]
+        public void ABatchThatFailsTwice_IsThrown_AndAskedForAgainOnTheNextCall()
+        {
+            var site = new VistASite { Name = "SAMPLE" };
+            var client = Client();
+            var query = new MdwsVistAQuery( new MdwsVistASession( site, client ) );
+            query.BulkCount = 3;
+
+            Assert.Equal( new[] { "1", "2", "6" }, query.GetOrderStatuses().Select( s => s.IEN ) );
+            // The connection drops and the site cannot be reached again for a while.
+            client.Disconnect();
+            site.Name = "ELSEWHERE";
+            Assert.Throws<InvalidOperationException>( () => query.GetOrderStatuses() );
+            site.Name = "SAMPLE";
+            Assert.Equal( new[] { "13" }, query.GetOrderStatuses().Select( s => s.IEN ) );
         }
 
         [Fact]
@@ -44,6 +63,11 @@ namespace VistaIntegration.Mdws.Tests
             query.BulkCount = 3;
 
             Assert.Equal( new[] { "1", "2", "3", "9", "4", "6" }, query.GetPatientMovementIens( December, new DateTime( 2012, 12, 31 ) ).Select( m => m.IEN ) );
+
+            // Pages that hold one time only.
+            query.BulkCount = 1;
+            Assert.Equal( new[] { "1", "2", "3", "9", "4", "6" }, query.GetPatientMovementIens( December, new DateTime( 2012, 12, 31 ) ).Select( m => m.IEN ) );
+            Assert.Equal( new[] { "1", "2", "3", "9", "4", "6" }, query.GetPatientMovements( December, new DateTime( 2012, 12, 31 ) ).Select( m => m.IEN ) );
         }
 
         [Fact]

@@ -37,6 +37,8 @@ namespace VistaIntegration.Mdws.Tests
         public void GetRoomBeds_GivesEachBedItsWards_AndAnswersOnce()
         {
             var query = Query();
+            // A bed looked up for a movement first changes nothing.
+            query.GetPatientMovementByIen( "4" );
 
             var result = query.GetRoomBeds();
 
@@ -44,6 +46,8 @@ namespace VistaIntegration.Mdws.Tests
             Assert.Equal( new[] { "3", "1" }, result[3].WardsWhichCanAssign );
             Assert.Equal( new[] { "ICU", "3 NORTH" }, result[3].Wards.Select( w => w.Name ) );
             Assert.Null( query.GetRoomBeds() );
+            // The caller's own ward paging still starts at the first ward.
+            Assert.Equal( 3, query.GetWardLocations().Count );
         }
 
         [Fact]
@@ -127,6 +131,14 @@ namespace VistaIntegration.Mdws.Tests
             Assert.Equal( new[] { "3121210.09:3:DELTA,DEE", "3121214.1:3:CHARLIE,CAL", "3121218.14:4:DELTA,DEE" },
                           result.Select( a => a.IEN + ":" + a.ClinicId + ":" + a.Patient.Name ) );
             Assert.Equal( new DateTime( 2012, 12, 10, 9, 0, 0 ), result[0].AppointmentDateTime );
+
+            // A patient with two appointments in the clinic gets each of them once.
+            var client = Client();
+            client.Set( "^SC(3,\"S\",3121220.1,0)", "3121220.1" );
+            client.Set( "^SC(3,\"S\",3121220.1,1,1,0)", "3" );
+            client.Set( "^DPT(3,\"S\",3121220.1,0)", "3" );
+            Assert.Equal( new[] { "3121210.09", "3121214.1", "3121220.1" },
+                          Query( client ).GetPatientAppointments( December, January, null, new[] { "3" } ).Select( a => a.IEN ) );
         }
 
         [Fact]
@@ -141,7 +153,12 @@ namespace VistaIntegration.Mdws.Tests
         [Fact]
         public void GetPatientMovements_KeepsAdmissionsTransfersDischargesAndSpecialtyTransfers()
         {
-            var result = Query().GetPatientMovements( December, February );
+            var query = Query();
+            // The caller's ward paging, used up here, is not the wards the movements are given.
+            query.GetWardLocations();
+            query.GetPatientMovements( December, February );
+
+            var result = query.GetPatientMovements( December, February );
 
             // Movement 5 is a lodger's check-in.
             Assert.Equal( new[] { "1", "2", "3", "4", "6", "7", "8" }, result.Select( m => m.IEN ) );

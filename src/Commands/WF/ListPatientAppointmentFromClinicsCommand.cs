@@ -222,7 +222,9 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
             {
                 list.ClinicIen = c;
 
-                foreach (var p in GetPatients(c, session))
+                // Each patient is read once: the patient's query already gives all of that
+                // patient's appointments in the clinic.
+                foreach (var p in GetPatients(c, session).Distinct())
                 {
                     list.PatientIen = p;
                     list.StartTime = StartDate;

@@ -107,8 +107,9 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
             listParam.Index("B");
             listParam.Screen(GetScreen());
 
-            if (MaxCount.HasValue)
-                listParam.Number(MaxCount.Value.ToString());
+            var pageSize = MaxCount;
+            if (pageSize.HasValue)
+                listParam.Number(pageSize.Value.ToString());
 
             List<PatientMovement> moves = new List<PatientMovement>();
             // Reading starts ten minutes before StartTime, but only when that stays in the same
@@ -135,18 +136,20 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                     var nowCnt = moves.Count() - cnt;
                     logger.LogFormat(BmsLogger.Level.Debug, "ListPatientMovementCommand: count - {0} day {1}", nowCnt.ToString(), month.ToString());
 
-                    // A page exactly MaxCount long is treated as possibly incomplete and the month
-                    // is queried again.
-                    getAgain = MaxCount.HasValue ? (MaxCount.Value == nowCnt) : false;
+                    // A full page is treated as possibly incomplete and the month is queried again.
+                    getAgain = pageSize.HasValue ? (pageSize.Value == nowCnt) : false;
 
                     if (getAgain)
                     {
                         // Rows sharing the last timestamp are removed and re-read from one second
-                        // earlier, so a time split across pages is not duplicated or cut short.
+                        // earlier, so a time split across pages is not duplicated or cut short. A
+                        // page that holds that one timestamp only is read again twice as long.
                         var lastMoveTime = moves.Last().DateTime;
                         from = Converters.ToInternalFormat(lastMoveTime.AddSeconds(-1));
+                        if (moves[cnt].DateTime == lastMoveTime)
+                            listParam.Number((pageSize *= 2).Value.ToString());
                         
-                        for (; moves.Last().DateTime == lastMoveTime;)
+                        for (; moves.Count > cnt && moves.Last().DateTime == lastMoveTime;)
                             moves.RemoveAt(moves.Count - 1);
                     }
                 }

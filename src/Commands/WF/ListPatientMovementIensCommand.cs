@@ -42,8 +42,9 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
             var listParam = new ListParamBuilder();
             listParam.Index("B");
 
-            if (MaxCount.HasValue)
-                listParam.Number(MaxCount.Value.ToString());
+            var pageSize = MaxCount;
+            if (pageSize.HasValue)
+                listParam.Number(pageSize.Value.ToString());
 
             List<PatientMovementIen> moves = new List<PatientMovementIen>();
             var from = Converters.ToInternalFormat(StartTime.Value);
@@ -66,20 +67,22 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                     var nowCnt = moves.Count() - cnt;
                     logger.LogFormat(BmsLogger.Level.Debug, "ListPatientMovementIensCommand: count - {0} month {1}", nowCnt.ToString(), month.ToString());
 
-                    // A full page (exactly MaxCount rows) is taken to mean more rows may follow,
+                    // A full page (exactly pageSize rows) is taken to mean more rows may follow,
                     // so the same month is queried again. With no MaxCount the month is read once.
-                    getAgain = MaxCount.HasValue ? (MaxCount.Value == nowCnt) : false;
+                    getAgain = pageSize.HasValue ? (pageSize.Value == nowCnt) : false;
 
                     if (getAgain)
                     {
                         // The last timestamp of a full page may continue past the page, so every
-                        // row with that timestamp is dropped and re-read from one second earlier.
-                        // If a whole page shares one timestamp, this loop empties every row back
-                        // to the previous time.
+                        // row of the page with that timestamp is dropped and re-read from one
+                        // second earlier. A page that holds that one timestamp only is read again
+                        // twice as long.
                         var lastMoveTime = moves.Last().MovementDate;
                         from = Converters.ToInternalFormat(lastMoveTime.AddSeconds(-1));
+                        if (moves[cnt].MovementDate == lastMoveTime)
+                            listParam.Number((pageSize *= 2).Value.ToString());
                         
-                        for (; moves.Last().MovementDate == lastMoveTime;)
+                        for (; moves.Count > cnt && moves.Last().MovementDate == lastMoveTime;)
                             moves.RemoveAt(moves.Count - 1);
                     }
                 }
