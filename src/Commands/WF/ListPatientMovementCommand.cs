@@ -147,7 +147,10 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                         var lastMoveTime = moves.Last().DateTime;
                         from = Converters.ToInternalFormat(lastMoveTime.AddSeconds(-1));
                         if (moves[cnt].DateTime == lastMoveTime)
-                            listParam.Number((pageSize *= 2).Value.ToString());
+                        {
+                            pageSize = pageSize.Value * 2;
+                            listParam.Number(pageSize.Value.ToString());
+                        }
                         
                         for (; moves.Count > cnt && moves.Last().DateTime == lastMoveTime;)
                             moves.RemoveAt(moves.Count - 1);

@@ -80,7 +80,10 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                         var lastMoveTime = moves.Last().MovementDate;
                         from = Converters.ToInternalFormat(lastMoveTime.AddSeconds(-1));
                         if (moves[cnt].MovementDate == lastMoveTime)
-                            listParam.Number((pageSize *= 2).Value.ToString());
+                        {
+                            pageSize = pageSize.Value * 2;
+                            listParam.Number(pageSize.Value.ToString());
+                        }
                         
                         for (; moves.Count > cnt && moves.Last().MovementDate == lastMoveTime;)
                             moves.RemoveAt(moves.Count - 1);
