@@ -134,7 +134,7 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                     moves.AddRange(session.List<PatientMovement>(listParam.Build(), string.Empty).Select(s => s.Entity));
 
                     var nowCnt = moves.Count() - cnt;
-                    logger.LogFormat(BmsLogger.Level.Debug, "ListPatientMovementCommand: count - {0} day {1}", nowCnt.ToString(), month.ToString());
+                    logger.LogFormat(BmsLogger.Level.Debug, "ListPatientMovementCommand: count - {0} day {1}", nowCnt, month);
 
                     // A full page is treated as possibly incomplete and the month is queried again.
                     getAgain = pageSize.HasValue ? (pageSize.Value == nowCnt) : false;
@@ -152,7 +152,7 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                             listParam.Number(pageSize.Value.ToString());
                         }
                         
-                        for (; moves.Count > cnt && moves.Last().DateTime == lastMoveTime;)
+                        while (moves.Count > cnt && moves.Last().DateTime == lastMoveTime)
                             moves.RemoveAt(moves.Count - 1);
                     }
                 }

@@ -65,7 +65,7 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                     moves.AddRange(session.List<PatientMovementIen>(listParam.Build(), string.Empty).Select(s => s.Entity));
 
                     var nowCnt = moves.Count() - cnt;
-                    logger.LogFormat(BmsLogger.Level.Debug, "ListPatientMovementIensCommand: count - {0} month {1}", nowCnt.ToString(), month.ToString());
+                    logger.LogFormat(BmsLogger.Level.Debug, "ListPatientMovementIensCommand: count - {0} month {1}", nowCnt, month);
 
                     // A full page (exactly pageSize rows) is taken to mean more rows may follow,
                     // so the same month is queried again. With no MaxCount the month is read once.
@@ -85,7 +85,7 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                             listParam.Number(pageSize.Value.ToString());
                         }
                         
-                        for (; moves.Count > cnt && moves.Last().MovementDate == lastMoveTime;)
+                        while (moves.Count > cnt && moves.Last().MovementDate == lastMoveTime)
                             moves.RemoveAt(moves.Count - 1);
                     }
                 }
