@@ -80,17 +80,11 @@ namespace BMS.VistaIntegration.Mdws
         private bool isMedicalCenterDivisionCached = false;
         private bool isSpecialtyCached = false;
 
-        private int bulkCount;
-
         /// <summary>
         /// Batch size applied to commands just before they execute, so a change takes effect on the
         /// next call. GetPatientMovementsForAdmission uses a twentieth of it.
         /// </summary>
-        public int BulkCount
-        {
-            get => bulkCount;
-            set => bulkCount = value;
-        }
+        public int BulkCount { get; set; }
 
         public MdwsVistAQuery( MdwsVistASession session )
         {
@@ -327,8 +321,7 @@ namespace BMS.VistaIntegration.Mdws
         public IList<HospitalLocation> GetHospitalLocations()
         {
             CacheWardLocation();
-            var result = GetResult( hospitalLocationCommand );
-            return result;
+            return GetResult( hospitalLocationCommand );
         }
 
         /// <summary>
@@ -340,8 +333,7 @@ namespace BMS.VistaIntegration.Mdws
         {
             CacheSpecialty();
             isWardLocationCached = true;
-            var result = GetResult( wardLocationCommand, true );
-            return result;
+            return GetResult( wardLocationCommand, true );
         }
 
         /// <summary>
@@ -766,8 +758,7 @@ namespace BMS.VistaIntegration.Mdws
         public IList<OrderStatus> GetOrderStatuses()
         {
             // Returned unfiltered, unlike the other lookup lists.
-            var result = GetResult( orderStatusCommand );
-            return result;
+            return GetResult( orderStatusCommand );
         }
 
         public IList<MedicalCenterDivision> GetMedicalCenterDivisions()

@@ -25,7 +25,7 @@ namespace BMS.VistaIntegration.Mdws.Commands.EIS
 				// SingleOrDefault throws if more than one patient matches the partial SSN.
 				var pat = session.List<Patient>(param, "")
 								 .Select(s => s.Entity)
-								 .SingleOrDefault() as Patient;
+								 .SingleOrDefault();
 
 				if (pat == null || pat.SocialSecurityNumber != item)
 				{
