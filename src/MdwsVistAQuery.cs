@@ -1132,8 +1132,8 @@ namespace BMS.VistaIntegration.Mdws
                         result.Bed.Wards = new List<WardLocation>();
                         // Each lookup may return null, and the null is added as it is, so Wards
                         // keeps one entry per assignable IEN.
-                        foreach ( var pair in result.Bed.WardsWhichCanAssign )
-                            result.Bed.Wards.Add( GetWardLocationByIen( pair ) );
+                        foreach ( var wardIen in result.Bed.WardsWhichCanAssign )
+                            result.Bed.Wards.Add( GetWardLocationByIen( wardIen ) );
                     }
                 }
             }
@@ -1195,8 +1195,8 @@ namespace BMS.VistaIntegration.Mdws
                     if ( result.Bed != null && result.Bed.WardsWhichCanAssign != null && result.Bed.WardsWhichCanAssign.Count > 0 )
                     {
                         result.Bed.Wards = new List<WardLocation>();
-                        foreach ( var pair in result.Bed.WardsWhichCanAssign )
-                            result.Bed.Wards.Add( GetWardLocationByIen( pair ) );
+                        foreach ( var wardIen in result.Bed.WardsWhichCanAssign )
+                            result.Bed.Wards.Add( GetWardLocationByIen( wardIen ) );
                     }
                 }
             }
@@ -1362,8 +1362,8 @@ namespace BMS.VistaIntegration.Mdws
                              patientMovement.Bed.WardsWhichCanAssign.Count > 0 )
                         {
                             patientMovement.Bed.Wards = new List<WardLocation>();
-                            foreach ( var pair in patientMovement.Bed.WardsWhichCanAssign )
-                                patientMovement.Bed.Wards.Add( GetWardLocationByIen( pair ) );
+                            foreach ( var wardIen in patientMovement.Bed.WardsWhichCanAssign )
+                                patientMovement.Bed.Wards.Add( GetWardLocationByIen( wardIen ) );
                         }
                     }
                 }

@@ -78,9 +78,9 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
                 builder.Number("1");
                 builder.Index("#");
 
-                var lastApp = session.List<ClinicApp>(builder.Build(), AppClinicMap, clinicIenFormat).Select(s => s.Entity).ToList();
-                if (lastApp.Any())
-                    StartTime = lastApp[0].AppDateTime;
+                var firstApp = session.List<ClinicApp>(builder.Build(), AppClinicMap, clinicIenFormat).Select(s => s.Entity).ToList();
+                if (firstApp.Any())
+                    StartTime = firstApp[0].AppDateTime;
             }
 
             /// <summary>
@@ -193,9 +193,9 @@ namespace BMS.VistaIntegration.Mdws.Commands.WF
             list.EndTime = EndDate;
             list.MaxCount = MaxCount;
 
-            var clinicAppointents = list.Execute(session);
+            var clinicAppointments = list.Execute(session);
 
-            foreach (var c in clinicAppointents)
+            foreach (var c in clinicAppointments)
             {
                 if (c.PatientList != null && c.PatientList.Count > 0)
                     result.AddRange(c.PatientList);

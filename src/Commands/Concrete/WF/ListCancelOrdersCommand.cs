@@ -24,7 +24,7 @@ namespace BMS.VistaIntegration.Mdws.Commands.Concrete.WF
                 var result = session.Get<Container<string>>(GetParamBuilder.DefaultParam, orderIen+",", map);
                 if (result == null)
                 {
-                    //Shouldn't get here, veri rare, we will skip this oreder, but we need to report that.
+                    //Shouldn't get here, very rare, we will skip this order, but we need to report that.
                     BmsLogger logger = new BmsLogger("ListCancelOrdersCommand");
                     logger.LogFormat(BmsLogger.Level.Warning, "Order with ien {0} was not found", orderIen);
                     continue;
